@@ -514,14 +514,12 @@ public class GameManager : MonoBehaviour {
                         levelNum++;
                         worlds[i].levels[j].levelNumber = levelNum.ToString();
 
-                        // Only levels with no ID get one generated; from the tenth regular level
-                        // on, the generated ID drops the world prefix, so "Level_10" repeats
-                        // across worlds.
+                        // Only levels with no ID get one generated.
                         if(levelNum < 10 && string.IsNullOrEmpty(worlds[i].levels[j].levelID)) {
                             worlds[i].levels[j].levelID = "World" + (i+1) + "_Level_0" + levelNum;
                         }
                         else if(string.IsNullOrEmpty(worlds[i].levels[j].levelID)) {
-                            worlds[i].levels[j].levelID = "Level_" + levelNum;
+                            worlds[i].levels[j].levelID = "World" + (i+1) + "_Level_" + levelNum;
                         }
 
                         // This will unlock the whole game, once an earlier level has been beaten

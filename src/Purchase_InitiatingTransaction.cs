@@ -18,6 +18,8 @@ public class Purchase_InitiatingTransaction : MonoBehaviour {
 	 * Timeout
 	 */
 	public float timeOutTimer = 45.0f;
+	private float timeLeft;
+	private bool restorePurchases;
 
 	/**
 	 * String id's
@@ -31,12 +33,26 @@ public class Purchase_InitiatingTransaction : MonoBehaviour {
 	 */
 	void OnEnable () {
 		description.text = Language.Get(waitID);
+		timeLeft = timeOutTimer;
+	}
+
+	/**
+	 * Count down while shown, a store that never answers times out
+	 */
+	void Update () {
+		if(timeLeft > 0) {
+			timeLeft -= Time.deltaTime;
+			if(timeLeft <= 0) {
+				TransactionManager.Instance.TimedOut(restorePurchases);
+			}
+		}
 	}
 
 	/**
 	 * Initialize popup and setup
 	 */
 	public void Initialize (bool restorePurchases) {
+		this.restorePurchases = restorePurchases;
 		if(restorePurchases) {
 			title.text = Language.Get(restoreID);
 		}else{

@@ -67,6 +67,7 @@ public class TransactionManager : MonoBehaviour {
         Unibiller.onPurchaseFailed += onFailed;
         Unibiller.onPurchaseCompleteEvent += onPurchased;
         Unibiller.onPurchaseDeferred += onDeferred;
+        Unibiller.onPurchaseCancelled += onCancelled;
         Unibiller.Initialise(null);
 
         for (int i = 0; i < purchasePopups.Count; i++) {

@@ -80,6 +80,7 @@ public class UIManager : MonoBehaviour {
         Instance = this;
 
         transitionManager = GameObject.Find("TransitionPanel").GetComponent<TransitionManager>();
+        FindCameras();
         for (int i = 0; i < menus.Count; i++) {
             menus[i].root = menus[i].menu.gameObject;
             menus[i].menuID = menus[i].menu.menuID;

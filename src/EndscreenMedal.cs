@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// The medal shown on the end screen.
+/// </summary>
+public class EndscreenMedal : MonoBehaviour {
+    #region Methods
+    public void MoveOut(bool instant) {
+        if (instant) {
+            gameObject.SetActive(false);
+        } else {
+            GetComponent<Animator>().Play("MoveOut");
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,5 @@
+namespace Zappar.Thrust {
+    public enum GameplayState {
+        restartComplete
+    }
+}

@@ -1,0 +1,15 @@
+// Internet Reachability Verifier stand-in (plain stand-in, no network check): the status is what the scene sets.
+
+using UnityEngine;
+
+public class InternetReachabilityVerifier : MonoBehaviour {
+    public enum Status {
+        Offline,
+        PendingVerification,
+        Error,
+        Mismatch,
+        NetVerified
+    }
+
+    public Status status = Status.NetVerified;
+}
