@@ -15,6 +15,13 @@ public static class Program {
 
     public static void Main() {
         Application.quitting += () => quit = true;
+        // The device, when given: DEVICE="<screen width>x<height> <max texture size> <stencil bits>", e.g. "720x1280 2048 0".
+        string[] device = (Environment.GetEnvironmentVariable("DEVICE") ?? "").Split(new[] { ' ', 'x' }, StringSplitOptions.RemoveEmptyEntries);
+        if (device.Length == 4) {
+            NGUITools.screenSize = new Vector2(float.Parse(device[0]), float.Parse(device[1]));
+            SystemInfo.maxTextureSize = int.Parse(device[2]);
+            SystemInfo.supportsStencil = int.Parse(device[3]);
+        }
         Scenes.Start(Path.Combine(Environment.CurrentDirectory, "Saves"));
         GameManager game = GameManager.Instance;
         Console.WriteLine("Session " + game.sessionCount + ", stars " + game.GetStarsCollected() + "/" + game.GetTotalStars()
@@ -70,7 +77,8 @@ public static class Program {
 
     /// <summary>
     /// Calls the method on each of the object's components that has it, the words converted to its parameters
-    /// (missing ones take their default); where no method has that name, a field of that name is set.
+    /// (missing ones take their default, a Vector3 is written "x,y,z") and what it returns printed; where no method
+    /// has that name, a field of that name is set.
     /// </summary>
     static void Send(string objectName, string member, string[] args) {
         GameObject go = Find(objectName);
@@ -87,7 +95,10 @@ public static class Program {
                 ParameterInfo[] parameters = method.GetParameters();
                 object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
                     : p.HasDefaultValue ? p.DefaultValue : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
-                Engine.Invoke(component, method, values);
+                object result = Engine.Invoke(component, method, values);
+                if (method.ReturnType != typeof(void)) {
+                    Console.WriteLine("  " + member + ": " + result);
+                }
                 answered = true;
             } else if (field != null && args.Length == 1) {
                 field.SetValue(component, Convert(args[0], field.FieldType));
@@ -100,11 +111,19 @@ public static class Program {
     }
 
     static object Convert(string value, Type type) {
+        if (type == typeof(Vector3)) {
+            float[] xyz = value.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            return new Vector3(xyz[0], xyz[1], xyz[2]);
+        }
         return type.IsEnum ? Enum.Parse(type, value, true) : System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Prints the active labels, sprites and textures under the object.</summary>
+    /// <summary>Prints the active labels, sprites and textures under the object, and the animators set active.</summary>
     static void Show(Transform transform, string path) {
+        Animator animator = transform.gameObject.GetComponent<Animator>();
+        if (animator != null && animator.GetBool("active")) {
+            Console.WriteLine("  " + path + ": animator active");
+        }
         foreach (UIWidget widget in transform.GetComponentsInChildren<UIWidget>()) {
             if (widget.gameObject != transform.gameObject) {
                 continue;
