@@ -221,9 +221,9 @@ public class UIManagerTests : GameTest {
     public void SecondPopupOpensOnceTheFirstHasGone() {
         UIManager ui = UIManager.Instance;
         ui.PopIn("RateMyGame");
-        Assert.False(ui.camerasEnabled);
+        Assert.False(Find<UICamera>("Camera").enabled);
         Wait(0.5f);
-        Assert.True(ui.camerasEnabled);
+        Assert.True(Find<UICamera>("Camera").enabled);
 
         ui.PopIn("Credits");
         Assert.Equal(new[] { "RateMyGame" }, OpenPopups());

@@ -8,13 +8,11 @@ using UnityEngine;
 namespace Prime31 {
     public static class EtceteraAndroid {
         public class Notification {
-            public readonly int requestCode;
             public readonly long secondsFromNow;
             public readonly string title;
             public readonly string subtitle;
 
-            internal Notification(int requestCode, long secondsFromNow, string title, string subtitle) {
-                this.requestCode = requestCode;
+            internal Notification(long secondsFromNow, string title, string subtitle) {
                 this.secondsFromNow = secondsFromNow;
                 this.title = title;
                 this.subtitle = subtitle;
@@ -22,7 +20,6 @@ namespace Prime31 {
         }
 
         static List<Notification> notifications = new List<Notification>();
-        static int nextRequestCode = 1;
 
         public static ReadOnlyCollection<Notification> scheduledNotifications {
             get { return notifications.AsReadOnly(); }
@@ -34,10 +31,9 @@ namespace Prime31 {
 
         /// <summary>Records the notification and returns its request code.</summary>
         public static int scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText, string extraData) {
-            Notification notification = new Notification(nextRequestCode++, secondsFromNow, title, subtitle);
-            notifications.Add(notification);
-            Debug.Log("EtceteraAndroid: notification " + notification.requestCode + " in " + secondsFromNow + " s: " + title + " - " + subtitle);
-            return notification.requestCode;
+            notifications.Add(new Notification(secondsFromNow, title, subtitle));
+            Debug.Log("EtceteraAndroid: notification " + notifications.Count + " in " + secondsFromNow + " s: " + title + " - " + subtitle);
+            return notifications.Count;
         }
 
         public static void cancelAllNotifications() {

@@ -7,8 +7,7 @@ using System.Text.Json;
 using UnityEngine;
 
 public enum UnibillState {
-    SUCCESS,
-    CRITICAL_ERROR
+    SUCCESS
 }
 
 public enum PurchaseFailureReason {
@@ -78,12 +77,6 @@ public static class Unibiller {
         balances.Clear();
         biller = new Unibill.Biller();
         TextAsset inventory = Resources.Load("unibillInventory.json") as TextAsset;
-        if (inventory == null) {
-            Initialised = false;
-            Debug.LogError("Unibill: unibillInventory.json not found");
-            onBillerReady?.Invoke(UnibillState.CRITICAL_ERROR);
-            return;
-        }
         using (JsonDocument json = JsonDocument.Parse(inventory.text)) {
             foreach (JsonElement product in json.RootElement.GetProperty("products").EnumerateArray()) {
                 PurchasableItem item = new PurchasableItem(product.GetProperty("id").GetString(), product.GetProperty("name").GetString(),
@@ -164,14 +157,8 @@ public static class Unibiller {
         return balances.TryGetValue(currencyId, out decimal balance) ? (float)balance : 0f;
     }
 
-    /// <summary>Takes the amount off the balance; refused when the balance is smaller.</summary>
     public static void DebitBalance(string currencyId, decimal amount) {
-        decimal balance = balances.TryGetValue(currencyId, out decimal current) ? current : 0m;
-        if (amount > balance) {
-            Debug.LogWarning("Unibill: debit of " + amount + " " + currencyId + " refused, balance " + balance);
-            return;
-        }
-        balances[currencyId] = balance - amount;
+        balances[currencyId] = (decimal)GetCurrencyBalance(currencyId) - amount;
     }
 }
 

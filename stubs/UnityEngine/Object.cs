@@ -155,9 +155,6 @@ namespace UnityEngine {
         internal bool active = true;
         internal bool persistent;
 
-        public GameObject() : this("New Game Object") {
-        }
-
         public GameObject(string name) {
             this.name = name;
             Transform transform = new Transform();
@@ -168,10 +165,6 @@ namespace UnityEngine {
 
         public Transform transform {
             get { return (Transform)components[0]; }
-        }
-
-        public GameObject gameObject {
-            get { return this; }
         }
 
         public bool activeSelf {
