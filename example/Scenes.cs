@@ -7,7 +7,7 @@ using UnityEngine;
 public static class Scenes {
     public const float FrameTime = 0.1f;
 
-    public static readonly string[] PopupIDs = {
+    static readonly string[] PopupIDs = {
         "FreeSolution", "BuySolutionsPrompt", "WorldUnlocked", "RateMyGame", "MedalGoal", "GetPremium", "CollectMedalToUnlock",
         "CheckConnection", "ReallyQuit", "ChangeLanguage", "DebugMenu", "Credits", "BuySolutions", "SolutionSteps"
     };

@@ -36,10 +36,7 @@ namespace UnityEngine {
     }
 
     public class ParticleSystem : Component {
-        public bool isPlaying { get; private set; } = true;
-
         public void Stop() {
-            isPlaying = false;
         }
     }
 
