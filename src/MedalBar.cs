@@ -263,8 +263,8 @@ public class MedalBar : MonoBehaviour
 	/// </summary>
 	void SetupFrameSize(GameManager.Medal medal)
 	{
-	    int goalAmount = GetGoalAmount(medal);
-	    // More than three goals leaves the frame as it is; with zero goals sizes[-1] would throw.
+	    int goalAmount = Mathf.Max(GetGoalAmount(medal), 1);
+	    // More than three goals leaves the frame as it is; zero goals take the one-goal frame, as in Setup.
 	    if (goalAmount > 3)
 	    {
 			Debug.LogWarning("Medal goals set to more than 3, not supported");

@@ -26,12 +26,14 @@ public class Menu : MonoBehaviour
     }
 
     /// <summary>
-    /// Timers reset on enable so a transition cut off by disabling never reports late.
+    /// Timers and the transition flag reset on enable so a transition cut off by disabling never
+    /// reports late or stays in transition.
     /// </summary>
     void OnEnable()
     {
     	pushInTime = 0.0f;
     	pushOutTime = 0.0f;
+    	transitioning = false;
     }
 
     void Update()

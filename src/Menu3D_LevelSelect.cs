@@ -154,6 +154,11 @@ public class Menu3D_LevelSelect : MonoBehaviour
 		RefreshLevelList();
 	}
 	
+	void OnDestroy ()
+	{
+		Messenger.RemoveListener<UIState>("UI Event", OnUIEvent);
+	}
+	
 	public void RefreshLevelList()
 	{
 		GameManager.World activeWorld = GameManager.Instance.GetWorld();
@@ -268,8 +273,7 @@ public class Menu3D_LevelSelect : MonoBehaviour
 	
 	void OnUIEvent(UIState purchaseState)
 	{	
-		// A destroyed component compares equal to null in Unity; the listener is not removed, so
-		// events can still reach it after destruction.
+		// A destroyed component compares equal to null in Unity; OnDestroy removes this listener.
 		if (this == null)
 		{
 			return;

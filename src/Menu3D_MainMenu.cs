@@ -23,6 +23,11 @@ public class Menu3D_MainMenu : MonoBehaviour
 		removeAdsButton.SetActive(!GameManager.Instance.premiumPurchased);
 	}
 	
+	void OnDestroy ()
+	{
+		Messenger.RemoveListener<UIState>("UI Event", OnUIEvent);
+	}
+	
 	void Update()
 	{
 	    if (Input.GetKeyDown(KeyCode.Escape))
@@ -83,8 +88,7 @@ public class Menu3D_MainMenu : MonoBehaviour
 	
 	void OnUIEvent(UIState purchaseState)
 	{		
-		// A destroyed component compares equal to null in Unity; the listener is not removed, so
-		// events can still reach it after destruction.
+		// A destroyed component compares equal to null in Unity; OnDestroy removes this listener.
 		if (this == null)
 		{
 			return;

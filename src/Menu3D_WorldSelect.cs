@@ -45,6 +45,11 @@ public class Menu3D_WorldSelect : MonoBehaviour
 		RefreshWorldList();
 	}
 	
+	void OnDestroy ()
+	{
+		Messenger.RemoveListener<UIState>("UI Event", OnUIEvent);
+	}
+	
 	public void RefreshWorldList()
 	{
 		List<GameManager.World> worlds = GameManager.Instance.GetWorlds();
@@ -101,8 +106,7 @@ public class Menu3D_WorldSelect : MonoBehaviour
 	
 	void OnUIEvent(UIState purchaseState)
 	{
-		// A destroyed component compares equal to null in Unity; the listener is not removed, so
-		// events can still reach it after destruction.
+		// A destroyed component compares equal to null in Unity; OnDestroy removes this listener.
 		if (this == null)
 		{
 			return;

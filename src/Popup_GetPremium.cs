@@ -40,9 +40,12 @@ public class Popup_GetPremium : MonoBehaviour {
 	void Start () {
 		popup = gameObject.GetComponent<Popup> ();
 
-		// The listener is added once in Start and never removed here, so OnUIEvent can run after
-		// this object is destroyed; hence the null check there.
+		// The listener is added once in Start and removed in OnDestroy.
 		Messenger.AddListener<UIState>("UI Event", OnUIEvent);
+	}
+
+	void OnDestroy () {
+		Messenger.RemoveListener<UIState>("UI Event", OnUIEvent);
 	}
 
 	void OnEnable () {

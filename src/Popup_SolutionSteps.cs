@@ -29,6 +29,10 @@ public class Popup_SolutionSteps : MonoBehaviour {
 		Messenger.AddListener<UIState>("UI Event", OnUIEvent);
 	}
 
+	void OnDestroy () {
+		Messenger.RemoveListener<UIState>("UI Event", OnUIEvent);
+	}
+
 	void OnEnable () {
 		if(SolutionManager.Instance) {
 			// Balance is cached when the popup opens; the click handlers compare prices with this

@@ -47,6 +47,16 @@ public class MedalGoalTests : GameTest {
         Assert.Equal(slots, goals.Where(g => g.gameObject.activeSelf).Select(g => g.localPosition.x));
     }
 
+    [Fact]
+    public void BarWithNoGoalsTakesTheOneGoalFrame() {
+        PlayLevel(0, 0);
+        Game.worlds[0].levels[0].medal.starsAsGoal = false;
+        Bar.Setup(false, false);
+
+        Assert.Equal(300, Bar.medalInfo.frame.width);
+        Assert.Equal(-120f, Bar.medalInfo.medalNotCollectedRoot.localPosition.x);
+    }
+
     [Theory]
     [InlineData(true, false, true, true, 0f, true)]
     [InlineData(true, false, false, true, 0f, false)]

@@ -14,10 +14,16 @@ public static class Messenger {
         listeners[eventType] = Delegate.Combine(current, handler);
     }
 
+    public static void RemoveListener<T>(string eventType, Callback<T> handler) {
+        if (listeners.TryGetValue(eventType, out Delegate current)) {
+            listeners[eventType] = Delegate.Remove(current, handler);
+        }
+    }
+
     /// <summary>Calls every listener of that event.</summary>
     public static void Broadcast<T>(string eventType, T arg1) {
         if (listeners.TryGetValue(eventType, out Delegate current)) {
-            ((Callback<T>)current)(arg1);
+            ((Callback<T>)current)?.Invoke(arg1);
         }
     }
 

@@ -140,10 +140,13 @@ namespace UnityEngine {
             go.destroyed = true;
             gameObjects.Remove(go);
             foreach (Component component in go.components) {
-                component.destroyed = true;
                 if (component is MonoBehaviour behaviour) {
+                    if (behaviour.awoken && !behaviour.destroyed) {
+                        Send(behaviour, "OnDestroy");
+                    }
                     behaviours.Remove(behaviour);
                 }
+                component.destroyed = true;
             }
             foreach (Transform child in go.transform.children) {
                 MarkDestroyed(child.gameObject);

@@ -1,5 +1,5 @@
 // Unity engine stand-in (plain stand-in, no renderer): objects, game objects, components and transforms.
-// Objects live in one scene list; messages (Awake, OnEnable, Start, Update, OnDisable) are sent by Engine.
+// Objects live in one scene list; messages (Awake, OnEnable, Start, Update, OnDisable, OnDestroy) are sent by Engine.
 
 using System;
 using System.Collections;

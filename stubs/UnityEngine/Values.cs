@@ -93,6 +93,10 @@ namespace UnityEngine {
             return Math.Clamp(value, min, max);
         }
 
+        public static int Max(int a, int b) {
+            return Math.Max(a, b);
+        }
+
         public static int FloorToInt(float f) {
             return (int)Math.Floor(f);
         }
