@@ -9,8 +9,6 @@ public class GameplayManager : MonoBehaviour {
     #region Variables
     public Camera backgroundCamera;
     public EndScreenCamera endScreenCamera;
-
-    GameplayState gameplayState;
     #endregion
 
     #region Unity Methods
@@ -21,8 +19,6 @@ public class GameplayManager : MonoBehaviour {
 
     #region Methods
     public void SetState(GameplayState state) {
-        gameplayState = state;
-
         if (state == GameplayState.restartComplete) {
             PoolManager.Instance.ResetAll();
             // The setter offers solutions after enough restarts.

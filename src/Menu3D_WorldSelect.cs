@@ -106,12 +106,6 @@ public class Menu3D_WorldSelect : MonoBehaviour
 	
 	void OnUIEvent(UIState purchaseState)
 	{
-		// A destroyed component compares equal to null in Unity; OnDestroy removes this listener.
-		if (this == null)
-		{
-			return;
-		}
-		
 		if (purchaseState == UIState.RefreshWorldSelect || purchaseState == UIState.UnlockedAllWorlds)
 		{
 			RefreshWorldList();

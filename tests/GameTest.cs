@@ -3,6 +3,7 @@
 
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public abstract class GameTest : IDisposable {
@@ -36,6 +37,14 @@ public abstract class GameTest : IDisposable {
 
     protected static T Find<T>(string name) where T : class {
         return GameObject.Find(name).GetComponent<T>();
+    }
+
+    /// <summary>A button press: the named method on each of the object's own scripts that has it, as the host's tap.</summary>
+    protected static void Tap(string name, string method) {
+        GameObject go = GameObject.Find(name);
+        foreach (MonoBehaviour script in go.transform.GetComponentsInChildren<MonoBehaviour>().Where(s => s.gameObject == go)) {
+            script.GetType().GetMethod(method)?.Invoke(script, null);
+        }
     }
 
     protected static string OpenPopup() {

@@ -170,7 +170,7 @@ public class RateTests : GameTest {
         Game.rateTime = DateTime.UtcNow.AddHours(-1);
         UIManager.Instance.PopIn("RateMyGame");
         Wait(1f);
-        GameObject.Find("RateMyGame").SendMessage(choice);
+        Tap("RateMyGame", choice);
         Wait(1f);
         Assert.Null(OpenPopup());
 
@@ -202,7 +202,7 @@ public class MainMenuTests : GameTest {
     [InlineData("OnClickPlay", "WorldSelect")]
     [InlineData("OnClickOptions", "Options")]
     public void MainMenuButtonsMoveTheBackground(string button, string position) {
-        GameObject.Find("MainMenu").SendMessage(button);
+        Tap("MainMenu", button);
         Assert.True(Game.backgroundManager.movingToTarget);
         Wait(1f);
 
@@ -229,7 +229,7 @@ public class MainMenuTests : GameTest {
     [InlineData("Options", "OnClickMoreGames")]
     public void OfflineButtonsAskToCheckTheConnection(string screen, string button) {
         Find<InternetReachabilityVerifier>("InternetReachabilityVerifier").status = InternetReachabilityVerifier.Status.Offline;
-        GameObject.Find(screen).SendMessage(button);
+        Tap(screen, button);
         Wait(1f);
 
         Assert.Equal("CheckConnection", OpenPopup());
@@ -300,7 +300,7 @@ public class OptionsTests : GameTest {
     [InlineData("OnClickLeaderboards", null, "Leaderboard")]
     [InlineData("OnClickAchievements", null, "Achievements")]
     public void OptionsButtonsOpenTheirPages(string button, string popup, string servicePage) {
-        GameObject.Find("Options").SendMessage(button);
+        Tap("Options", button);
         Wait(1f);
 
         Assert.Equal(popup, OpenPopup());

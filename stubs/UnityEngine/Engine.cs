@@ -41,10 +41,9 @@ namespace UnityEngine {
 
         /// <summary>Drops every object and the engine's state, so a test starts from nothing.</summary>
         public static void Reset() {
-            foreach (GameObject go in gameObjects) {
-                go.destroyed = true;
-                foreach (Component component in go.components) {
-                    component.destroyed = true;
+            foreach (GameObject go in gameObjects.ToArray()) {
+                if (go.transform.parent == null) {
+                    MarkDestroyed(go);
                 }
             }
             gameObjects.Clear();

@@ -215,16 +215,6 @@ namespace UnityEngine {
             }
             return null;
         }
-
-        /// <summary>Calls the named method on every component of this object that has it.</summary>
-        public void SendMessage(string methodName, object value = null) {
-            foreach (Component component in components.ToArray()) {
-                MethodInfo method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (method != null) {
-                    Engine.Invoke(component, method, method.GetParameters().Length == 0 ? new object[0] : new[] { value });
-                }
-            }
-        }
     }
 
     public class Component : Object {
