@@ -24,10 +24,10 @@ public class GameManager : MonoBehaviour {
         set { m_uploadAllScores = value; }
     }
 
-    private int m_bonusLevelClickedStarsNeeded;
-    public int bonusLevelClickedStarsNeeded {
-        get { return m_bonusLevelClickedStarsNeeded; }
-        set { m_bonusLevelClickedStarsNeeded = value; }
+    private int m_bonusLevelClickedMedalsNeeded;
+    public int bonusLevelClickedMedalsNeeded {
+        get { return m_bonusLevelClickedMedalsNeeded; }
+        set { m_bonusLevelClickedMedalsNeeded = value; }
     }
 
     private int m_lastPlayedWorld;

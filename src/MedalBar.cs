@@ -278,13 +278,13 @@ public class MedalBar : MonoBehaviour
 	    
 	    // When the info panel is hidden the frame is made 150 narrower, since there is nothing to
 	    // the side of the goals.
-	    int peakHeight = 0;
+	    int hiddenInfoWidth = 0;
     	if ((medalInfo.infoRoot) && (medalInfo.infoRoot.gameObject.activeSelf == false))
     	{
-    		peakHeight = 150;
+    		hiddenInfoWidth = 150;
     	}
     	
-	    medalInfo.frame.SetDimensions(medalInfo.sizes[goalAmount - 1].frameSize - peakHeight, height);
+	    medalInfo.frame.SetDimensions(medalInfo.sizes[goalAmount - 1].frameSize - hiddenInfoWidth, height);
 	    
 	    
 	    if (medalInfo.infoRoot != null)

@@ -244,9 +244,8 @@ public class Menu3D_LevelSelect : MonoBehaviour
 		}
 		else
 		{
-			// Despite the field name this is the number of medals still missing, e.g. 10 needed
-			// with 7 collected gives 3.
-			GameManager.Instance.bonusLevelClickedStarsNeeded = GameManager.Instance.GetLevel(levelID).medalsNeededToUnlock - GameManager.Instance.GetMedalsCollected();
+			// The number of medals still missing, e.g. 10 needed with 7 collected gives 3.
+			GameManager.Instance.bonusLevelClickedMedalsNeeded = GameManager.Instance.GetLevel(levelID).medalsNeededToUnlock - GameManager.Instance.GetMedalsCollected();
 			UIManager.Instance.PopIn("CollectMedalToUnlock");
 			DarkTonic.MasterAudio.MasterAudio.PlaySound(levelLockedSound);
 		}

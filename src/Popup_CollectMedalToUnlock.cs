@@ -18,7 +18,7 @@ public class Popup_CollectMedalToUnlock : MonoBehaviour {
 
 	void OnEnable () {
 		// The level select stores the medals still missing before it pops this in.
-		medalsNeededLabel.text = GameManager.Instance.bonusLevelClickedStarsNeeded.ToString();
+		medalsNeededLabel.text = GameManager.Instance.bonusLevelClickedMedalsNeeded.ToString();
 	}
 
 	public void OnClickClose () {

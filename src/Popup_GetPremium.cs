@@ -164,22 +164,22 @@ public class Popup_GetPremium : MonoBehaviour {
 			int minutes = difference.Minutes;
 			int seconds = difference.Seconds;
 
-			string timeHourMinute = Language.Get(timeHourID);
-			string timeMinuteSecond = Language.Get(timeMinuteID);
+			string timeHours = Language.Get(timeHourID);
+			string timeMinutes = Language.Get(timeMinuteID);
 			string timeSeconds = Language.Get(timeSecondID);
 
-			timeHourMinute = timeHourMinute.Replace(hourTag,hours.ToString());
-			timeMinuteSecond = timeMinuteSecond.Replace(minuteTag,minutes.ToString());
+			timeHours = timeHours.Replace(hourTag,hours.ToString());
+			timeMinutes = timeMinutes.Replace(minuteTag,minutes.ToString());
 			timeSeconds = timeSeconds.Replace(secondTag,seconds.ToString());
 
 			// Hours with minutes, hours alone, minutes with seconds, or seconds only; seconds are
 			// dropped while hours remain.
 			if(hours > 0 && minutes != 0) {
-				timeLabel.text = timeHourMinute+" "+timeMinuteSecond;
+				timeLabel.text = timeHours+" "+timeMinutes;
 			}else if(hours > 0 && minutes == 0) {
-				timeLabel.text = timeHourMinute;
+				timeLabel.text = timeHours;
 			}else if(minutes > 0) {
-				timeLabel.text = timeMinuteSecond+" "+timeSeconds;
+				timeLabel.text = timeMinutes+" "+timeSeconds;
 			}else{
 				timeLabel.text = timeSeconds;
 			}

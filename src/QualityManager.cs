@@ -36,15 +36,15 @@ public class QualityManager : MonoBehaviour {
 		DontDestroyOnLoad(this);
 
 		int maxScreensize = 1024;
-		bool supportsLargeTextures = false;
+		bool lowEndGpu = false;
 		bool forceSDBackgrounds = false;
 
 		// Check gpu size
 		if(SystemInfo.maxTextureSize <= 2048) {
-			supportsLargeTextures = true;
+			lowEndGpu = true;
 		}
 		if(SystemInfo.supportsStencil == 0) {
-			supportsLargeTextures = true;
+			lowEndGpu = true;
 		}
 
 		maxScreensize = 1280;
@@ -54,7 +54,7 @@ public class QualityManager : MonoBehaviour {
 			currentResolution = ResolutionType.High;
 			quality = "_HD";
 			backgroundQuality = "_HD";
-		} else if(NGUITools.screenSize.y > maxScreensize && supportsLargeTextures == false) {
+		} else if(NGUITools.screenSize.y > maxScreensize && lowEndGpu == false) {
 			currentResolution = ResolutionType.High;
 			quality = "_HD";
 

@@ -137,11 +137,11 @@ public class TransactionManager : MonoBehaviour {
     }
 
     void RestoreItems() {
-        int leveCount = GameManager.Instance.worlds.Count;
+        int worldCount = GameManager.Instance.worlds.Count;
 
         bool hasUnlockedWorld = false;
         bool hasUnlockedAllWorlds = false;
-        for (int i = 1; i < leveCount; i++) {
+        for (int i = 1; i < worldCount; i++) {
             string world = uniqueID + "world" + (i + 1);
             if (Unibiller.GetPurchaseCount(world) >= 1) {
                 if (!GameManager.Instance.worlds[i].unlocked) {
@@ -177,19 +177,19 @@ public class TransactionManager : MonoBehaviour {
 
     void DeliverItem(string itemID) {
         GameManager.Instance.payingUser = true;
-        int leveCount = GameManager.Instance.worlds.Count;
+        int worldCount = GameManager.Instance.worlds.Count;
 
         if (itemID.Contains("solution")) {
             Messenger.Broadcast<UIState>("UI Event", UIState.RefreshSolutionInventory);
             UIManager.Instance.PopIn("SolutionSteps");
 
-            VirtualCurrency sCurrency = Unibiller.biller.InventoryDatabase.getCurrency("solutions");
-            decimal amoundAdded = sCurrency.mappings[itemID];
+            VirtualCurrency solutionCurrency = Unibiller.biller.InventoryDatabase.getCurrency("solutions");
+            decimal amountAdded = solutionCurrency.mappings[itemID];
             Analytics.CustomEvent("boughtSolutions", new Dictionary<string, object>
 	            {
 		            { "levelIndex", GameManager.Instance.GetCurrentLevelIndex() },
 		            { "worldIndex", GameManager.Instance.GetCurrentWorldIndex() },
-					{ "amount", (int)amoundAdded }
+					{ "amount", (int)amountAdded }
 	            });
         } else if (itemID == uniqueID + "premium") {
             GameManager.Instance.premiumPurchased = true;
@@ -208,7 +208,7 @@ public class TransactionManager : MonoBehaviour {
             Messenger.Broadcast<UIState>("UI Event", UIState.UnlockedAllWorlds);
 
         } else {
-            for (int i = 1; i < leveCount; i++) {
+            for (int i = 1; i < worldCount; i++) {
                 string world = uniqueID + "world" + (i + 1);
                 if (world == itemID) {
                     GameManager.Instance.UnlockWorld(i, false);
