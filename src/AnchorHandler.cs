@@ -71,19 +71,11 @@ public class AnchorHandler : MonoBehaviour {
     }
 
     public float GetHorizontalResolution () {
-        float resolution = 0;
-
-        resolution = rightPoint.localPosition.x + -leftPoint.localPosition.x;
-
-        return resolution;
+        return rightPoint.localPosition.x - leftPoint.localPosition.x;
     }
 
     public float GetVerticalResolution () {
-        float resolution = 0;
-
-        resolution = topPoint.localPosition.y + -bottomPoint.localPosition.y;
-
-        return resolution;
+        return topPoint.localPosition.y - bottomPoint.localPosition.y;
     }
     #endregion
 }

@@ -49,12 +49,11 @@ public class CenterIconAndLabel : MonoBehaviour {
         }
 
         Vector3 offset = new Vector3(halfOffset, 0, 0);
-        Vector3 offset2 = new Vector3(halfOffset, 0, 0);
         if (labelSize > iconSize) {
-            label.transform.localPosition -= offset2;
+            label.transform.localPosition -= offset;
             icon.transform.localPosition -= offset;
         } else {
-            label.transform.localPosition += offset2;
+            label.transform.localPosition += offset;
             icon.transform.localPosition += offset;
         }
     }

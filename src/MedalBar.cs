@@ -120,7 +120,7 @@ public class MedalBar : MonoBehaviour
 			    else if (goalAmount >= 3)
 			    {
 			    	offsetPos.Add(new Vector3(medalInfo.goalOffset * 2f, 0f, 0f));
-			    	offsetPos.Add(new Vector3(Vector3.zero.x, Vector3.zero.y, Vector3.zero.z));
+			    	offsetPos.Add(Vector3.zero);
 			    	offsetPos.Add(new Vector3(-medalInfo.goalOffset * 2f, 0f, 0f));
 			    }
 			    

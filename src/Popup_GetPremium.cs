@@ -130,15 +130,15 @@ public class Popup_GetPremium : MonoBehaviour {
 		
 		if(seconds) {
 			videoReward = videoReward * 60.0f;
-			timeText = Language.Get("POPUP_GETPREMIUM_SECONDS");
-			timeText = timeText.Replace("<SECONDS>",""+videoReward);
+			timeText = Language.Get(timeSecondID);
+			timeText = timeText.Replace(secondTag,""+videoReward);
 		}else if(minutes) {
-			timeText = Language.Get("POPUP_GETPREMIUM_MINUTES");
-			timeText = timeText.Replace("<MINUTES>",""+videoReward);
+			timeText = Language.Get(timeMinuteID);
+			timeText = timeText.Replace(minuteTag,""+videoReward);
 		}else{
 			videoReward = videoReward / 60.0f;
-			timeText = Language.Get("POPUP_GETPREMIUM_HOURS");
-			timeText = timeText.Replace("<HOURS>",""+videoReward);
+			timeText = Language.Get(timeHourID);
+			timeText = timeText.Replace(hourTag,""+videoReward);
 		}
 
 		videoButtonLabel.text = Language.Get("POPUP_GETPREMIUM_VIDEO_TIME");

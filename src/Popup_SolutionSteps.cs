@@ -190,8 +190,7 @@ public class Popup_SolutionSteps : MonoBehaviour {
 	}
 
 	void UpdateSolutionAmount () {
-		float floatAmount = Unibiller.GetCurrencyBalance("solutions");
-		int amount = (int)floatAmount;
+		int amount = (int)Unibiller.GetCurrencyBalance("solutions");
 		// "+" is shown instead of a zero balance to point at buying more.
 		string amountText = "+";
 		if(amount > 0) {

@@ -48,7 +48,7 @@ public class Popup_WorldUnlocked : MonoBehaviour {
 
 			string quality = QualityManager.Instance.quality;
 			// Path is the world's sprite name followed by the quality suffix.
-			string path = "WorldSprites/"+GameManager.Instance.worlds[GameManager.Instance.GetLastUnlockedWorld()].worldSprite+quality;
+			string path = "WorldSprites/"+currentWorld.worldSprite+quality;
 			worldSprite.mainTexture = Resources.Load(path) as Texture;
 
 			currentTexture = worldSprite.mainTexture;

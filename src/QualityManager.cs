@@ -35,7 +35,7 @@ public class QualityManager : MonoBehaviour {
 		Instance = this;
 		DontDestroyOnLoad(this);
 
-		int maxScreensize = 1024;
+		int maxScreensize = 1280;
 		bool lowEndGpu = false;
 		bool forceSDBackgrounds = false;
 
@@ -46,8 +46,6 @@ public class QualityManager : MonoBehaviour {
 		if(SystemInfo.supportsStencil == 0) {
 			lowEndGpu = true;
 		}
-
-		maxScreensize = 1280;
 
 		// Determine if should be showing highres or not
 		if(forceHighRes) {

@@ -34,7 +34,7 @@ public class TransitionManager : MonoBehaviour {
         if (manager != null) {
             gameplayManager = manager;
         } else {
-            gameplayManager = GameObject.Find("_GameplayManager").GetComponent<GameplayManager>();;
+            gameplayManager = GameObject.Find("_GameplayManager").GetComponent<GameplayManager>();
         }
         if (transition == TransitionType.restart) {
             animator.Play("Restart");

@@ -5,15 +5,11 @@ public class UIManager : MonoBehaviour {
 
     #region Variables
     bool m_CamerasEnabled;
-    #endregion
 
-    #region Variables 2
     public List<menuObject> menus;
     public List<popupObject> popups;
     public Animator popupFade;
-    #endregion
 
-    #region Variables 3
     bool m_popupActive;
 
     bool menuMovingOut;
