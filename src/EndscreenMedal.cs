@@ -6,11 +6,7 @@ using UnityEngine;
 public class EndscreenMedal : MonoBehaviour {
     #region Methods
     public void MoveOut(bool instant) {
-        if (instant) {
-            gameObject.SetActive(false);
-        } else {
-            GetComponent<Animator>().Play("MoveOut");
-        }
+        GetComponent<Animator>().Play("MoveOut");
     }
     #endregion
 }

@@ -5,9 +5,6 @@ using UnityEngine;
 public class InternetReachabilityVerifier : MonoBehaviour {
     public enum Status {
         Offline,
-        PendingVerification,
-        Error,
-        Mismatch,
         NetVerified
     }
 

@@ -84,8 +84,8 @@ namespace UnityEngine {
     }
 
     public class Texture : Object {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
+        public int width { get; protected set; }
+        public int height { get; protected set; }
     }
 
     /// <summary>Pixels in memory, row by row from the bottom; PNG through StbImageSharp and StbImageWriteSharp.</summary>
