@@ -30,6 +30,10 @@ namespace UnityEngine {
             return !(a == b);
         }
 
+        public override string ToString() {
+            return name;
+        }
+
         public static void Destroy(Object obj) {
             if (IsNull(obj)) {
                 return;

@@ -15,6 +15,10 @@ namespace UnityEngine {
         public static implicit operator Vector3(Vector2 v) {
             return new Vector3(v.x, v.y, 0f);
         }
+
+        public override string ToString() {
+            return "(" + x + ", " + y + ")";
+        }
     }
 
     public struct Vector3 {
